@@ -1,0 +1,12 @@
+using System.Web.Http;
+
+namespace MzServiceTicker
+{
+    public static class WebApiConfig
+    {
+        public static void Register(HttpConfiguration config)
+        {
+            config.Routes.MapHttpRoute(name: "DefaultApi", routeTemplate: "api/{controller}/{id}", defaults: new { id = RouteParameter.Optional });
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace MzServiceTicker.ViewModels
+{
+    public class ExceptionViewModel
+    {
+        public string ExceptionMessage { get; set; }
+    }
+}
