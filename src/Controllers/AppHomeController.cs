@@ -152,7 +152,7 @@ namespace MzServiceTicker.Controllers
             List<TicketViewModel> listView = new List<TicketViewModel>();
 
             DataOrderByFilter dobf = new DataOrderByFilter();
-            dobf.AddFilterItem("TicketOpenDateTime", DataOrderByFilter.DataOrderByFilterDirection.Desc);
+            dobf.AddFilterItem("TicketOpenDateTime", DataOrderByFilter.DataOrderByFilterDirection.Descending);
 
             DataWhereFilter dwf = new DataWhereFilter();
             if (filterContractId.HasValue)
@@ -442,7 +442,7 @@ namespace MzServiceTicker.Controllers
             
             ticketManager.Create(object2Create, SessionControl.GetUsername());
 
-            ApplicationLog.AuditLog("Ticket " + object2Create.Code + " criado no sistema.", ApplicationLog.Operation.Create);
+            ApplicationLog.AuditLog("Ticket " + object2Create.Code + " criado no sistema.", 0);
 
             return RedirectToAction("Index", "AppHome");
         }
@@ -713,7 +713,7 @@ namespace MzServiceTicker.Controllers
 
             ticketManager.Update(ticket.Id, ticket, false);
 
-            ApplicationLog.AuditLog("Ticket " + ticket.Code + " autalizado no sistema.", ApplicationLog.Operation.Create);           
+            ApplicationLog.AuditLog("Ticket " + ticket.Code + " autalizado no sistema.", 0);           
 
             return RedirectToAction("Index", "AppHome");
         }
@@ -781,7 +781,7 @@ namespace MzServiceTicker.Controllers
             ticketManager.DeleteById(vm.Id);
 
 
-            ApplicationLog.AuditLog("OS " + ticket.Code + " removido do sistema.", ApplicationLog.Operation.Create);           
+            ApplicationLog.AuditLog("OS " + ticket.Code + " removido do sistema.", 0);           
 
 
             return RedirectToAction("Index", "AppHome");
@@ -906,7 +906,7 @@ namespace MzServiceTicker.Controllers
 
             manager.Update(user.Id, user, false);
             #region Processes Action Log Audit
-            ApplicationLog.AuditLog("Troca de senha de usuário " + user.Name + ".", ApplicationLog.Operation.Create);
+            ApplicationLog.AuditLog("Troca de senha de usuário " + user.Name + ".", 0);
             #endregion
 
             return RedirectToAction("Index");

@@ -52,9 +52,9 @@ namespace MzServiceTicker.Controllers
 
         public ActionResult About()
         {
-            string aboutFilePath = ".\\" +
+            string aboutFilePath = "./" +
                 APPLICATION_CONTEXT.GetApplicationName() 
-                + ".resources\\"
+                + ".resources/"
                 + APPLICATION_CONTEXT.GetCurrentLanguageCode() 
                 + ".about.html";//env + page name + extension
 

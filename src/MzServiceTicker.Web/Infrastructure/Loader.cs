@@ -54,8 +54,8 @@ namespace MzServiceTicker.Infrastructure.ApplicationScreens
 
             string resouceFilePath =
                 ApplicationContextHelper.GetApplicationPath() 
-                + @"\"
-                + ApplicationContextHelper.GetApplicationName() + ".resources" + @"\";
+                + "/"
+                + ApplicationContextHelper.GetApplicationName() + ".resources" + "/";
 
             string resourceFileAndPath = resouceFilePath
                                              + ApplicationContextHelper.GetCurrentLanguageCode() + ".navigation." + SCREEN_RESOURCE_FILE_EXTENSION;

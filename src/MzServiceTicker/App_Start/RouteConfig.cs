@@ -9,6 +9,13 @@ namespace MzServiceTicker
         {
             routes.IgnoreRoute("{resource}.axd/{*pathInfo}");
 
+            // Screen System.Tools.ChangePassword is served by AppHome
+            routes.MapRoute(
+                name: "SystemToolsChangePassword",
+                url: "SystemToolsChangePassword",
+                defaults: new { controller = "AppHome", action = "ChangePassword" }
+            );
+
             routes.MapRoute(
                 name: "Default",
                 url: "{controller}/{action}/{id}",

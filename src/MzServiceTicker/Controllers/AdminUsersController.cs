@@ -2,12 +2,8 @@ using MzAlmChecker;
 using MzCommon.MessageHandler;
 using MzDataAccess;
 using MzServiceTicker.DataViewModels;
-using MzServiceTicker.Filters;
 using MzServiceTicker.Infrastructure;
 using MzServiceTicker.Infrastructure.BusinessObject;
-using MzServiceTicker.Infrastructure.Crypto;
-using MzServiceTicker.Infrastructure.Email;
-using MzServiceTicker.Infrastructure.Helpers;
 using MzServiceTicker.Infrastructure.Session;
 using MzServiceTickerBusiness;
 using MzServiceTickerModel;
@@ -15,8 +11,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
-using MzCommon.Helpers;
-using MzCommon.XmlData;
 using System.IO;
 using System.Web.Mvc;
 
@@ -53,7 +47,7 @@ namespace MzServiceTicker.Controllers
             if (idSelectedEnterprise == null) return null;
 
             DataOrderByFilter orderByFilter = new DataOrderByFilter();
-            orderByFilter.AddFilterItem("Username", DataOrderByFilter.DataOrderByFilterDirection.ASC);
+            orderByFilter.AddFilterItem("Username", DataOrderByFilter.DataOrderByFilterDirection.Ascending);
 
             List<User> userList = userManager.List(orderByFilter: orderByFilter);
 

@@ -1,6 +1,5 @@
 using MzCommon.ExceptionHandler;
 using MzServiceTicker.Ajax.AjaxServer;
-using MzServiceTicker.Filters;
 using MzServiceTicker.Infrastructure;
 using MzServiceTicker.Infrastructure.Session;
 using System;

@@ -23,7 +23,7 @@ namespace MzServiceTicker.Controllers
                 string controllerName = filterContext.ActionDescriptor.ControllerDescriptor.ControllerName;
 
                 // Nestas action check session for other reasons
-                if (controllerName != "Home" && controllerName != "Header")
+                if (controllerName != "Home" && controllerName != "Header" && actionName != "InvalidSession")
                 {
                     if (!SessionControl.ValidateSession())
                     {
@@ -43,7 +43,7 @@ namespace MzServiceTicker.Controllers
                 // Log the error
                 MzServiceTicker.Infrastructure.ApplicationLog.ErrorLog(formattedString, 0);
 
-                filterContext.Result = this.RedirectToAction("ExceptionError", "AppHome", formattedString);
+                filterContext.Result = this.RedirectToAction("Exception", "AppHome", new { exceptionMessage = formattedString });
             }
         }
     }

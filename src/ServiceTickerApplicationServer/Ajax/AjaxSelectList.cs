@@ -17,7 +17,7 @@ namespace MzServiceTicker.Ajax.AjaxServer
 
             // Buscando os dado para popular os selectLists
             MzDataAccess.DataWhereFilter dataWhereFilter = new MzDataAccess.DataWhereFilter();
-             dataWhereFilter.AddFilterItem(MzDataAccess.DataWhereFilter.DataWhereFilterItemType.AND, "EnterpriseId", MzDataAccess.DataWhereFilter.DataWhereFilterOperator.EQUAL, MzServiceTicker.Infrastructure.Session.SessionControl.GetEnterpriseId());
+             dataWhereFilter.AddFilterItem(MzDataAccess.DataWhereFilter.DataWhereFilterItemType.And, "EnterpriseId", MzDataAccess.DataWhereFilter.DataWhereFilterOperator.Equals, MzServiceTicker.Infrastructure.Session.SessionControl.GetEnterpriseId());
 
             switch (ajaxMessage.msgType)
             {

@@ -10,7 +10,6 @@ using MzServiceTicker.Infrastructure.NavigationMenu;
 
 using MzServiceTickerBusiness;
 using MzServiceTickerModel;
-using MzServiceTicker.Infrastructure.Globalization;
 
 namespace MzServiceTicker.Infrastructure.Session
 {

@@ -9,7 +9,6 @@ using MzCommon.MessageHandler;
 using MzDataAccess;
 using MzServiceTicker.Infrastructure.Session;
 using MzServiceTicker.Infrastructure.BusinessObject;
-using MzServiceTicker.Models.System;
 
 using MzServiceTicker.DataViewModels;
 
@@ -30,7 +29,7 @@ namespace MzServiceTicker.Controllers
             DataOrderByFilter dataOrderByFilter = new DataOrderByFilter();
             dataOrderByFilter.AddFilterItem("DateTime", DataOrderByFilter.DataOrderByFilterDirection.Descending);
             DataWhereFilter dataWhereFilter = new DataWhereFilter();
-            dataWhereFilter.AddFilterItem(DataWhereFilter.DataWhereFilterItemType.Where, "LogType", DataWhereFilter.DataWhereFilterOperator.Equal, Log.LogMsgTypes.LoginHistory);
+            dataWhereFilter.AddFilterItem(DataWhereFilter.DataWhereFilterItemType.And, "LogType", DataWhereFilter.DataWhereFilterOperator.Equals, Log.LogMsgTypes.LOGIN);
 
             List<Log> list = logManager.List(dataWhereFilter, null, dataOrderByFilter);
 
