@@ -1,6 +1,7 @@
 -- MzServiceTicker schema (SQLite): one table an entity, one column a property.
 -- Applied by PersistanceHandlerHelper.Initializer() when the database has no tables yet.
 -- Dates are text 'yyyy-MM-dd HH:mm:ss'; booleans and enums are integers.
+-- Links and tickets go with their user or contract (the managers turn foreign keys on).
 
 CREATE TABLE "Enterprise" (
     "Id" INTEGER PRIMARY KEY AUTOINCREMENT,
@@ -26,7 +27,8 @@ CREATE TABLE "Contract" (
 
 CREATE TABLE "UserContract" (
     "Id" INTEGER PRIMARY KEY AUTOINCREMENT,
-    "UserId" INTEGER NOT NULL, "ContractId" INTEGER NOT NULL,
+    "UserId" INTEGER NOT NULL REFERENCES "User" ("Id") ON DELETE CASCADE,
+    "ContractId" INTEGER NOT NULL REFERENCES "Contract" ("Id") ON DELETE CASCADE,
     "CreatedBy" TEXT, "CreateDateTime" TEXT, "LastChangedBy" TEXT, "LastChangeDateTime" TEXT
 );
 
@@ -36,7 +38,9 @@ CREATE TABLE "Ticket" (
     "CustomerBranch" TEXT, "CustomerBranchName" TEXT, "TicketDescription" TEXT,
     "TicketOpenDateTime" TEXT, "TicketDueDateTime" TEXT, "ServiceStartDateTime" TEXT, "ServiceEndDateTime" TEXT,
     "TicketComments" TEXT, "ServiceComments" TEXT,
-    "UserId" INTEGER NOT NULL, "ContractId" INTEGER NOT NULL, "EnterpriseId" INTEGER NOT NULL,
+    "UserId" INTEGER NOT NULL REFERENCES "User" ("Id") ON DELETE CASCADE,
+    "ContractId" INTEGER NOT NULL REFERENCES "Contract" ("Id") ON DELETE CASCADE,
+    "EnterpriseId" INTEGER NOT NULL,
     "CreatedBy" TEXT, "CreateDateTime" TEXT, "LastChangedBy" TEXT, "LastChangeDateTime" TEXT
 );
 

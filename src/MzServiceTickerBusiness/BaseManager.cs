@@ -122,6 +122,11 @@ namespace MzServiceTickerBusiness
             SqliteConnection connection = new SqliteConnection(
                 ConfigurationManager.ConnectionStrings[ApplicationContextHelper.GetApplicationName()].ConnectionString);
             connection.Open();
+            using (SqliteCommand command = connection.CreateCommand())
+            {
+                command.CommandText = "PRAGMA foreign_keys = ON";
+                command.ExecuteNonQuery();
+            }
             return connection;
         }
 
