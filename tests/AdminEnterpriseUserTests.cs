@@ -145,16 +145,19 @@ public class AdminEnterpriseUserTests
     }
 
     [Fact]
-    public void UserDetailsShowTheTrackingStringAndEditIsSaved()
+    public void UserDetailsShowTheTrackingStringAndEditIsSavedAsTheEditors()
     {
         var browser = Admin();
-        int id = NewUser(browser, 1, Unique("u"));
+        string username = Unique("u");
+        int id = NewUser(browser, 1, username);
         Assert.Contains("<p id=\"tracking\">Criado por admin em", browser.Get($"{Users}/Details/{id}"));
+        Assert.True(SignsIn(username, "senha1"));
         Form(browser.Get($"{Users}/Edit/{id}"), ("Id", id), ("EnterpriseId", 1));
         browser.Post(Users + "/Edit", ("Id", id.ToString()), ("EnterpriseId", "1"), ("Name", "Novo Nome"), ("Email", "n@x.com"),
             ("PhoneNumber1", "123"), ("IsTicketWorker", "true"), ("Enabled", "true"));
         Assert.Equal(UsersOf1, browser.Location);
         Assert.Equal("Novo Nome|n@x.com|123|0|1|1", server.Sql($"SELECT Name, Email, PhoneNumber1, IsAdmin, IsTicketWorker, Enabled FROM User WHERE Id={id}"));
+        Assert.Contains(". Alterado por admin em", browser.Get($"{Users}/Details/{id}"));
     }
 
     [Fact]
