@@ -4,20 +4,9 @@ using Xunit;
 namespace MzServiceTicker.Tests;
 
 [Collection("Server")]
-public class AdminContractTests
+public class AdminContractTests : ServerTest
 {
-    private readonly ServerFixture server;
-
-    public AdminContractTests(ServerFixture server) => this.server = server;
-
-    private static string Unique(string prefix) => prefix + Guid.NewGuid().ToString("N")[..8];
-
-    private Browser Admin()
-    {
-        var browser = new Browser(server);
-        browser.SignIn();
-        return browser;
-    }
+    public AdminContractTests(ServerFixture server) : base(server) { }
 
     private static string CreateContract(Browser browser, string code, string name, string description = "d") =>
         browser.Post("/AdminContractsContracts/Create?idSelectedEnterprise=1",
@@ -32,7 +21,7 @@ public class AdminContractTests
     [Fact]
     public void ContractIsCreatedListedInCodeOrderAndDetailedWithTracking()
     {
-        var browser = Admin();
+        var browser = SignedIn();
         string prefix = Unique("K");
         Assert.Contains("name=\"Code\"", browser.Get("/AdminContractsContracts/Create?idSelectedEnterprise=1"));
         CreateContract(browser, prefix + "B", "N" + prefix + "B");
@@ -56,7 +45,7 @@ public class AdminContractTests
     [InlineData("{name}", "{used-code}", "O código do contrato já está em uso.")]
     public void CreateRefusesEachRule(string name, string code, string message)
     {
-        var browser = Admin();
+        var browser = SignedIn();
         string used = Unique("U");
         CreateContract(browser, used, "N" + used);
         string fresh = Unique("F");
@@ -72,7 +61,7 @@ public class AdminContractTests
     [Fact]
     public void EditSavesCodeAndDescriptionAndRefusesACodeInUse()
     {
-        var browser = Admin();
+        var browser = SignedIn();
         string code = Unique("E"), other = Unique("O"), renamed = Unique("R");
         CreateContract(browser, code, "N" + code);
         CreateContract(browser, other, "N" + other);
@@ -89,7 +78,7 @@ public class AdminContractTests
     [Fact]
     public void DeleteRemovesTheContract()
     {
-        var browser = Admin();
+        var browser = SignedIn();
         string code = Unique("D");
         CreateContract(browser, code, "N" + code);
         string id = ContractId(code);
@@ -104,7 +93,7 @@ public class AdminContractTests
     [Fact]
     public void LinksOfAUserDecideTheContractsAndTicketsTheySeeOnTheTicketScreen()
     {
-        var browser = Admin();
+        var browser = SignedIn();
         string username = Unique("u"), a = Unique("A"), b = Unique("B"), c = Unique("C");
         browser.Post("/AdminUsersUsers/Create", ("Username", username), ("Name", "N" + username), ("Password", "pass1"),
             ("PasswordConfirmation", "pass1"), ("Enabled", "true"), ("IsTicketAdmin", "false"), ("EnterpriseId", "1"));

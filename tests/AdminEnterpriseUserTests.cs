@@ -3,21 +3,11 @@ using Xunit;
 namespace MzServiceTicker.Tests;
 
 [Collection("Server")]
-public class AdminEnterpriseUserTests
+public class AdminEnterpriseUserTests : ServerTest
 {
     private const string Ent = "/AdminEnterprisesEnterprises", Users = "/AdminUsersUsers", UsersOf1 = Users + "?idSelectedEnterprise=1";
-    private readonly ServerFixture server;
 
-    public AdminEnterpriseUserTests(ServerFixture server) => this.server = server;
-
-    private static string Unique(string prefix) => prefix + Guid.NewGuid().ToString("N")[..8];
-
-    private Browser Admin()
-    {
-        var browser = new Browser(server);
-        browser.SignIn();
-        return browser;
-    }
+    public AdminEnterpriseUserTests(ServerFixture server) : base(server) { }
 
     private static int NewEnterprise(Browser browser, string name)
     {
@@ -52,7 +42,7 @@ public class AdminEnterpriseUserTests
     [Fact]
     public void CreatedEnterpriseIsListedWithItsTrackingString()
     {
-        var browser = Admin();
+        var browser = SignedIn();
         string name = Unique("E");
         Assert.Contains("name=\"EIN\"", browser.Get(Ent + "/Create"));
         NewEnterprise(browser, name);
@@ -71,7 +61,7 @@ public class AdminEnterpriseUserTests
     [InlineData("Name", "00000000000100", 0, "Já existe uma empresa com este CNPJ.")]
     public void EnterpriseCreateRulesAnswerWithTheirMessage(string name, string ein, int description, string message)
     {
-        var browser = Admin();
+        var browser = SignedIn();
         string page = browser.Post(Ent + "/Create", ("Name", name), ("EIN", ein), ("Description", new string('d', description)));
         Assert.Equal(Ent + "/Create", browser.Location);
         Assert.Contains(message, page);
@@ -80,7 +70,7 @@ public class AdminEnterpriseUserTests
     [Fact]
     public void EditingAnEnterpriseSavesNameDescriptionAndEnabled()
     {
-        var browser = Admin();
+        var browser = SignedIn();
         string name = Unique("E"), renamed = Unique("R");
         int id = NewEnterprise(browser, name);
         Form(browser.Get($"{Ent}/Edit/{id}"), ("Id", id), ("EIN", name + "-EIN"));
@@ -93,7 +83,7 @@ public class AdminEnterpriseUserTests
     [Fact]
     public void DeletingAnEnterpriseRemovesIt()
     {
-        var browser = Admin();
+        var browser = SignedIn();
         string name = Unique("E");
         int id = NewEnterprise(browser, name);
         Assert.Contains("Confirma a exclusão?", Form(browser.Get($"{Ent}/Delete/{id}"), ("Id", id)));
@@ -105,7 +95,7 @@ public class AdminEnterpriseUserTests
     [Fact]
     public void UsersOfTheChosenEnterpriseAreListedInUserNameOrderAndANewOneSignsIn()
     {
-        var browser = Admin();
+        var browser = SignedIn();
         int ent = NewEnterprise(browser, Unique("E"));
         string createUrl = $"{Users}/Create?idSelectedEnterprise={ent}";
         Assert.Contains($"href=\"{createUrl}\"", browser.Get($"{Users}?idSelectedEnterprise={ent}"));
@@ -138,7 +128,7 @@ public class AdminEnterpriseUserTests
         {
             fields[field] = field.StartsWith("Password") ? "abc" : new string('9', field.StartsWith("Phone") ? 33 : 257);
         }
-        var browser = Admin();
+        var browser = SignedIn();
         string page = browser.Post(Users + "/Create", fields.Select(f => (f.Key, f.Value)).ToArray());
         Assert.Equal(Users + "/Create", browser.Location);
         Assert.Contains(message, Form(page, ("EnterpriseId", 1)));
@@ -147,7 +137,7 @@ public class AdminEnterpriseUserTests
     [Fact]
     public void UserDetailsShowTheTrackingStringAndEditIsSavedAsTheEditors()
     {
-        var browser = Admin();
+        var browser = SignedIn();
         string username = Unique("u");
         int id = NewUser(browser, 1, username);
         Assert.Contains("<p id=\"tracking\">Criado por admin em", browser.Get($"{Users}/Details/{id}"));
@@ -163,7 +153,7 @@ public class AdminEnterpriseUserTests
     [Fact]
     public void ChangedPasswordReplacesTheOldOne()
     {
-        var browser = Admin();
+        var browser = SignedIn();
         string username = Unique("u");
         int id = NewUser(browser, 1, username, "velha1");
         Assert.Contains("name=\"PasswordConfirmation\"", Form(browser.Get($"{Users}/ChangePassword/{id}"), ("Id", id), ("EnterpriseId", 1)));
@@ -176,7 +166,7 @@ public class AdminEnterpriseUserTests
     [Fact]
     public void DeletedUserCannotSignInAnymore()
     {
-        var browser = Admin();
+        var browser = SignedIn();
         string username = Unique("u");
         int id = NewUser(browser, 1, username);
         Assert.True(SignsIn(username, "senha1"));

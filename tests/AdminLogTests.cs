@@ -3,20 +3,9 @@ using Xunit;
 namespace MzServiceTicker.Tests;
 
 [Collection("Server")]
-public class AdminLogTests
+public class AdminLogTests : ServerTest
 {
-    private readonly ServerFixture server;
-
-    public AdminLogTests(ServerFixture server) => this.server = server;
-
-    private Browser SignedIn()
-    {
-        var browser = new Browser(server);
-        browser.SignIn();
-        return browser;
-    }
-
-    private static string Unique(string prefix) => prefix + Guid.NewGuid().ToString("N")[..8];
+    public AdminLogTests(ServerFixture server) : base(server) { }
 
     /// <summary>Creates an enterprise on its admin screen, which writes an audit entry; returns its name.</summary>
     private static string CreateEnterprise(Browser browser)

@@ -4,20 +4,9 @@ using Xunit;
 namespace MzServiceTicker.Tests;
 
 [Collection("Server")]
-public class AjaxTests
+public class AjaxTests : ServerTest
 {
-    private readonly ServerFixture server;
-
-    public AjaxTests(ServerFixture server) => this.server = server;
-
-    private Browser SignedIn()
-    {
-        var browser = new Browser(server);
-        browser.SignIn();
-        return browser;
-    }
-
-    private static string Unique(string prefix) => prefix + Guid.NewGuid().ToString("N")[..8];
+    public AjaxTests(ServerFixture server) : base(server) { }
 
     private static JsonElement Ask(Browser browser, string msgClass, string msgType, params (string Name, string Value)[] data) =>
         JsonDocument.Parse(browser.PostJson("/AjaxServer/GetData", JsonSerializer.Serialize(new

@@ -3,11 +3,9 @@ using Xunit;
 namespace MzServiceTicker.Tests;
 
 [Collection("Server")]
-public class NavigationTests
+public class NavigationTests : ServerTest
 {
-    private readonly ServerFixture server;
-
-    public NavigationTests(ServerFixture server) => this.server = server;
+    public NavigationTests(ServerFixture server) : base(server) { }
 
     [Fact]
     public void ModuleSwitchShowsThatModulesScreens()

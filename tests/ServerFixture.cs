@@ -84,6 +84,23 @@ public sealed class ServerFixture : IDisposable
 [CollectionDefinition("Server")]
 public class ServerCollection : ICollectionFixture<ServerFixture> { }
 
+/// <summary>Base of the test classes: the shared server, a signed-in browser, unique names.</summary>
+public abstract class ServerTest
+{
+    protected readonly ServerFixture server;
+
+    protected ServerTest(ServerFixture server) => this.server = server;
+
+    protected Browser SignedIn()
+    {
+        var browser = new Browser(server);
+        browser.SignIn();
+        return browser;
+    }
+
+    protected static string Unique(string prefix) => prefix + Guid.NewGuid().ToString("N")[..8];
+}
+
 /// <summary>
 /// A browser: keeps cookies, follows redirects by hand (so a test can see where it was sent),
 /// and gives pages back with HTML entities decoded.

@@ -3,11 +3,9 @@ using Xunit;
 namespace MzServiceTicker.Tests;
 
 [Collection("Server")]
-public class SignInTests
+public class SignInTests : ServerTest
 {
-    private readonly ServerFixture server;
-
-    public SignInTests(ServerFixture server) => this.server = server;
+    public SignInTests(ServerFixture server) : base(server) { }
 
     [Fact]
     public void StartServesTheSignInPage()

@@ -4,22 +4,12 @@ using Xunit;
 namespace MzServiceTicker.Tests;
 
 [Collection("Server")]
-public class TicketTests
+public class TicketTests : ServerTest
 {
-    private readonly ServerFixture server;
+    public TicketTests(ServerFixture server) : base(server) { }
 
-    public TicketTests(ServerFixture server) => this.server = server;
-
-    private static string Unique(string prefix) => prefix + Guid.NewGuid().ToString("N")[..8];
     private static string Day(int days) => DateTime.Now.AddDays(days).ToString("yyyy-MM-dd");
     private static string Wide => "filterStartDate=" + Day(-60) + "&filterEndDate=" + Day(1);
-
-    private Browser Admin()
-    {
-        var browser = new Browser(server);
-        browser.SignIn();
-        return browser;
-    }
 
     private string NewContract() => server.Sql("INSERT INTO \"Contract\" (Name, Description, Code, EnterpriseId, CreatedBy, CreateDateTime) VALUES ('"
         + Unique("N") + "', 'd', '" + Unique("C") + "', 1, 'admin', '" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "'); SELECT last_insert_rowid();");
@@ -55,7 +45,7 @@ public class TicketTests
     [Fact]
     public void CreatedTicketAppearsInTheList()
     {
-        var browser = Admin();
+        var browser = SignedIn();
         string code = Unique("T"), contract = NewContract();
         var form = Form(code, contract, ("Status", "1"), ("Priority", "2"));
         HasFields(browser.Get("/AppHome/Create"), form);
@@ -77,7 +67,7 @@ public class TicketTests
     [InlineData("TicketDescription", "257", "no máximo 256 caracteres.")]
     public void CreateRuleAnswersWithItsMessageAndKeepsTheForm(string field, string value, string message)
     {
-        var browser = Admin();
+        var browser = SignedIn();
         string contract = NewContract(), code = Unique("T");
         bool dup = value == "dup";
         if (dup) browser.Post("/AppHome/Create", Form(code, contract));
@@ -94,7 +84,7 @@ public class TicketTests
     [Fact]
     public void FilterShowsOnlyMatchingTickets()
     {
-        var browser = Admin();
+        var browser = SignedIn();
         string a = NewContract(), b = NewContract(), user = NewUser(browser).Id, t1 = Unique("T"), t2 = Unique("T");
         browser.Post("/AppHome/Create", Form(t1, a));
         browser.Post("/AppHome/Create", Form(t2, b, ("UserId", user), ("Status", "2"), ("Priority", "2"), ("CustomerBranch", t2), ("TicketOpenDateTime", Day(-20) + "T09:00")));
@@ -110,7 +100,7 @@ public class TicketTests
     [Fact]
     public void UserWhoIsNotTicketAdminSeesOnlyTicketsOfTheirContracts()
     {
-        var admin = Admin();
+        var admin = SignedIn();
         string mine = NewContract(), other = NewContract(), t1 = Unique("T"), t2 = Unique("T");
         admin.Post("/AppHome/Create", Form(t1, mine));
         admin.Post("/AppHome/Create", Form(t2, other));
@@ -125,7 +115,7 @@ public class TicketTests
     [Fact]
     public void DetailsEditDeleteThenTheIdGoesToDeletedData()
     {
-        var browser = Admin();
+        var browser = SignedIn();
         string code = Unique("T"), contract = NewContract();
         browser.Post("/AppHome/Create", Form(code, contract));
         int id = Browser.IdAfter(browser.Get("/AppHome/Index?filterCode=" + code), code, "Details");
@@ -153,7 +143,7 @@ public class TicketTests
     [Fact]
     public void ChangeOwnPasswordRefusesShortOrUnconfirmedAndSignsInWithTheNewOnly()
     {
-        var user = NewUser(Admin(), "antiga1");
+        var user = NewUser(SignedIn(), "antiga1");
         var browser = new Browser(server);
         browser.SignIn(user.Name, "antiga1");
         string page = browser.Get("/SystemToolsChangePassword");
