@@ -95,9 +95,7 @@ public class AdminContractTests : ServerTest
     {
         var browser = SignedIn();
         string username = Unique("u"), a = Unique("A"), b = Unique("B"), c = Unique("C");
-        browser.Post("/AdminUsersUsers/Create", ("Username", username), ("Name", "N" + username), ("Password", "pass1"),
-            ("PasswordConfirmation", "pass1"), ("Enabled", "true"), ("IsTicketAdmin", "false"), ("EnterpriseId", "1"));
-        string userId = server.Sql($"SELECT Id FROM User WHERE Username = '{username}'");
+        string userId = NewUser(browser, username, "pass1");
         foreach (string code in new[] { a, b, c })
         {
             CreateContract(browser, code, "N" + code);

@@ -16,13 +16,6 @@ public class AdminEnterpriseUserTests : ServerTest
         return Browser.IdAfter(page, name, "Edit");
     }
 
-    private static int NewUser(Browser browser, int enterprise, string username, string password = "senha1")
-    {
-        string page = browser.Post(Users + "/Create", ("EnterpriseId", enterprise.ToString()), ("Username", username),
-            ("Name", "N" + username), ("Enabled", "true"), ("Password", password), ("PasswordConfirmation", password));
-        return Browser.IdAfter(page, username, "Details");
-    }
-
     private static string Form(string page, params (string, object)[] hidden)
     {
         foreach (var (name, value) in hidden)
@@ -101,8 +94,8 @@ public class AdminEnterpriseUserTests : ServerTest
         Assert.Contains($"href=\"{createUrl}\"", browser.Get($"{Users}?idSelectedEnterprise={ent}"));
         Form(browser.Get(createUrl), ("EnterpriseId", ent));
         string g = Unique("");
-        NewUser(browser, ent, "b" + g);
-        NewUser(browser, ent, "a" + g, "secreta");
+        NewUser(browser, "b" + g, "senha1", ent);
+        NewUser(browser, "a" + g, "secreta", ent);
         Assert.Equal($"{Users}?idSelectedEnterprise={ent}", browser.Location);
         string list = browser.Get(browser.Location).Split("<table id=\"list\">")[1];
         Assert.Matches($"^(?s)(?!.*<td>admin</td>).*<td>a{g}</td>.*<td>b{g}</td>", list);
@@ -139,7 +132,7 @@ public class AdminEnterpriseUserTests : ServerTest
     {
         var browser = SignedIn();
         string username = Unique("u");
-        int id = NewUser(browser, 1, username);
+        string id = NewUser(browser, username, "senha1");
         Assert.Contains("<p id=\"tracking\">Criado por admin em", browser.Get($"{Users}/Details/{id}"));
         Assert.True(SignsIn(username, "senha1"));
         Form(browser.Get($"{Users}/Edit/{id}"), ("Id", id), ("EnterpriseId", 1));
@@ -155,7 +148,7 @@ public class AdminEnterpriseUserTests : ServerTest
     {
         var browser = SignedIn();
         string username = Unique("u");
-        int id = NewUser(browser, 1, username, "velha1");
+        string id = NewUser(browser, username, "velha1");
         Assert.Contains("name=\"PasswordConfirmation\"", Form(browser.Get($"{Users}/ChangePassword/{id}"), ("Id", id), ("EnterpriseId", 1)));
         browser.Post(Users + "/ChangePassword", ("Id", id.ToString()), ("EnterpriseId", "1"), ("Password", "nova12"), ("PasswordConfirmation", "nova12"));
         Assert.Equal(UsersOf1, browser.Location);
@@ -168,7 +161,7 @@ public class AdminEnterpriseUserTests : ServerTest
     {
         var browser = SignedIn();
         string username = Unique("u");
-        int id = NewUser(browser, 1, username);
+        string id = NewUser(browser, username, "senha1");
         Assert.True(SignsIn(username, "senha1"));
         Assert.Contains("Confirma a exclusão?", Form(browser.Get($"{Users}/Delete/{id}"), ("Id", id), ("EnterpriseId", 1)));
         Assert.DoesNotContain(username, browser.Post(Users + "/Delete", ("Id", id.ToString()), ("EnterpriseId", "1")));

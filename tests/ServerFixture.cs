@@ -99,6 +99,16 @@ public abstract class ServerTest
     }
 
     protected static string Unique(string prefix) => prefix + Guid.NewGuid().ToString("N")[..8];
+
+    /// <summary>Creates an enabled user on the users admin screen, which lists it; returns its id.</summary>
+    protected string NewUser(Browser admin, string username, string password, int enterprise = 1)
+    {
+        string page = admin.Post("/AdminUsersUsers/Create", ("EnterpriseId", enterprise.ToString()), ("Username", username),
+            ("Name", "N" + username), ("Enabled", "true"), ("Password", password), ("PasswordConfirmation", password));
+        Assert.Equal("/AdminUsersUsers?idSelectedEnterprise=" + enterprise, admin.Location);
+        Assert.Contains("<td>" + username + "</td>", page);
+        return server.Sql($"SELECT Id FROM User WHERE Username = '{username}'");
+    }
 }
 
 /// <summary>

@@ -14,14 +14,6 @@ public class TicketTests : ServerTest
     private string NewContract() => server.Sql("INSERT INTO \"Contract\" (Name, Description, Code, EnterpriseId, CreatedBy, CreateDateTime) VALUES ('"
         + Unique("N") + "', 'd', '" + Unique("C") + "', 1, 'admin', '" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "'); SELECT last_insert_rowid();");
 
-    private (string Name, string Id) NewUser(Browser admin, string password = "senha123")
-    {
-        string name = Unique("u");
-        admin.Post("/AdminUsersUsers/Create", ("Username", name), ("Name", name), ("Password", password), ("PasswordConfirmation", password),
-            ("Enabled", "true"), ("EnterpriseId", "1"));
-        return (name, server.Sql("SELECT Id FROM \"User\" WHERE Username = '" + name + "'"));
-    }
-
     private static (string, string)[] Form(string code, string contractId, params (string Name, string Value)[] changes)
     {
         var fields = new Dictionary<string, string>
@@ -85,7 +77,7 @@ public class TicketTests : ServerTest
     public void FilterShowsOnlyMatchingTickets()
     {
         var browser = SignedIn();
-        string a = NewContract(), b = NewContract(), user = NewUser(browser).Id, t1 = Unique("T"), t2 = Unique("T");
+        string a = NewContract(), b = NewContract(), user = NewUser(browser, Unique("u"), "senha123"), t1 = Unique("T"), t2 = Unique("T");
         browser.Post("/AppHome/Create", Form(t1, a));
         browser.Post("/AppHome/Create", Form(t2, b, ("UserId", user), ("Status", "2"), ("Priority", "2"), ("CustomerBranch", t2), ("TicketOpenDateTime", Day(-20) + "T09:00")));
         foreach (string filter in new[] { "filterContractId=" + b, "filterUserId=" + user, "filterStatusId=2", "filterCode=" + t2, "filterPriority=2", "filterCustomerBranch=" + t2 })
@@ -104,10 +96,10 @@ public class TicketTests : ServerTest
         string mine = NewContract(), other = NewContract(), t1 = Unique("T"), t2 = Unique("T");
         admin.Post("/AppHome/Create", Form(t1, mine));
         admin.Post("/AppHome/Create", Form(t2, other));
-        var user = NewUser(admin);
-        admin.Post("/AdminUserContractsUserContracts/Create", ("UserId", user.Id), ("ContractId", mine), ("EnterpriseId", "1"));
+        string username = Unique("u"), userId = NewUser(admin, username, "senha123");
+        admin.Post("/AdminUserContractsUserContracts/Create", ("UserId", userId), ("ContractId", mine), ("EnterpriseId", "1"));
         var browser = new Browser(server);
-        browser.SignIn(user.Name, "senha123");
+        browser.SignIn(username, "senha123");
         string list = Tickets(browser, Wide);
         Assert.True(list.Contains(t1) && !list.Contains(t2), list);
     }
@@ -143,22 +135,22 @@ public class TicketTests : ServerTest
     [Fact]
     public void ChangeOwnPasswordRefusesShortOrUnconfirmedAndSignsInWithTheNewOnly()
     {
-        var user = NewUser(SignedIn(), "antiga1");
+        string username = Unique("u"), userId = NewUser(SignedIn(), username, "antiga1");
         var browser = new Browser(server);
-        browser.SignIn(user.Name, "antiga1");
+        browser.SignIn(username, "antiga1");
         string page = browser.Get("/SystemToolsChangePassword");
-        Assert.Contains("name=\"Id\" type=\"hidden\" value=\"" + user.Id + "\"", page);
+        Assert.Contains("name=\"Id\" type=\"hidden\" value=\"" + userId + "\"", page);
         HasFields(page, new[] { ("Password", ""), ("PasswordConfirmation", "") });
         string Change(string password, string confirmation) =>
-            browser.Post("/SystemToolsChangePassword", ("Id", user.Id), ("Password", password), ("PasswordConfirmation", confirmation));
+            browser.Post("/SystemToolsChangePassword", ("Id", userId), ("Password", password), ("PasswordConfirmation", confirmation));
         Assert.Contains("<li>Senha:no mínimo 4 caracteres.</li>", Change("abc", "abc"));
         Assert.Contains("<li>Senha:a senha e a confirmação não conferem.</li>", Change("nova1234", "nova9999"));
         Change("nova1234", "nova1234");
         Assert.StartsWith("/AppHome", browser.Location);
         browser.Get("/AppHome/Logout");
-        browser.SignIn(user.Name, "antiga1");
+        browser.SignIn(username, "antiga1");
         Assert.Equal("/Home/Index", browser.Location);
-        browser.SignIn(user.Name, "nova1234");
+        browser.SignIn(username, "nova1234");
         Assert.StartsWith("/AppHome", browser.Location);
     }
 }
