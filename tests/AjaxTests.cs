@@ -122,9 +122,11 @@ public class AjaxTests : ServerTest
     }
 
     [Fact]
-    public void TrackPerAssetPageCarriesTheFormAndTheScriptThatAsksTheReport()
+    public void TrackPerAssetPageCarriesItsTitleTheFormAndTheScriptThatAsksTheReport()
     {
-        string page = SignedIn().Get("/UserTrackPerAssetTrackPerAsset/Index");
+        string page = SignedIn().Get("/UserTrackPerAssetTrackPerAsset");
+        Assert.Matches(@"<span>Rastreamento ></span>\s*<span>Leituras por ativo ></span>", page);
+        Assert.Contains("<h2 id=\"screen-title\">Leituras por ativo - Leituras RFID de um ativo rastreado</h2>", page);
         Assert.Contains("name=\"trackedAssetId\"", page);
         Assert.Contains("type=\"datetime-local\" id=\"startDateTime\" name=\"startDateTime\"", page);
         Assert.Contains("type=\"datetime-local\" id=\"endDateTime\" name=\"endDateTime\"", page);

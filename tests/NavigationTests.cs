@@ -25,7 +25,10 @@ public class NavigationTests : ServerTest
         Assert.DoesNotContain("/AdminUsersUsers", system);
 
         Assert.Contains("name=\"PasswordConfirmation\"", browser.Get("/SystemToolsChangePassword"));
-        Assert.DoesNotContain("<li>", browser.Get("/AppHome/ChangeCurrentModule?moduleKey=User"));
+        string user = browser.Get("/AppHome/ChangeCurrentModule?moduleKey=User");
+        Assert.Contains("Rastreamento:", user);
+        Assert.Contains("<a href=\"/UserTrackPerAssetTrackPerAsset\" title=\"Leituras RFID de um ativo rastreado\">Leituras por ativo</a>", user);
+        Assert.DoesNotContain("/AdminUsersUsers\" title", user);
     }
 
     [Fact]

@@ -55,6 +55,11 @@ namespace MzServiceTicker.Infrastructure.ApplicationScreens
 
             #region FUNCIONES OPERATIVAS de USUARIO
             module = new Module("User");
+
+            group = new Group("User.TrackPerAsset");
+            group.Screens.Add(Loader.LoadScreenFromResourceFile("User.TrackPerAsset.TrackPerAsset", isTicketAdmin, isTicketWorker));
+            module.Groups.Add(group);
+
             Modules.Add(module);
             #endregion
         }
