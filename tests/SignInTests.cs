@@ -26,6 +26,10 @@ public class SignInTests : ServerTest
         Assert.Contains("name=\"filterContractId\"", page);
         Assert.Contains("<table id=\"list\">", page);
         Assert.Contains("2|admin|Login de usuário: admin", server.Sql("SELECT LogType, Username, Message FROM Log"));
+
+        string lastLogon = server.Sql("SELECT LastLogon FROM User WHERE Username = 'admin'");
+        Assert.InRange(DateTime.Now - DateTime.Parse(lastLogon), TimeSpan.Zero, TimeSpan.FromMinutes(1));
+        Assert.Contains("<td>" + lastLogon[..16] + "</td>", browser.Get("/AdminUsersUsers/Details/1"));
     }
 
     [Theory]
@@ -33,10 +37,12 @@ public class SignInTests : ServerTest
     [InlineData("", "admin")]
     public void WrongPasswordOrEmptyUserStaysOnSignInWithUserNotFound(string username, string password)
     {
+        string lastLogon = server.Sql("SELECT LastLogon FROM User WHERE Username = 'admin'");
         var browser = new Browser(server);
         string page = browser.SignIn(username, password);
         Assert.Equal("/Home/Index", browser.Location);
         Assert.Contains("<p id=\"login-message\">Usuário ou senha inválidos.</p>", page);
+        Assert.Equal(lastLogon, server.Sql("SELECT LastLogon FROM User WHERE Username = 'admin'"));
     }
 
     [Fact]

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 
 using MzCommon.MessageHandler;
@@ -22,6 +23,9 @@ namespace MzServiceTickerBusiness
                 message = MessageGetter.GetErrorMessage("UserNotFound");
                 return null;
             }
+
+            user.LastLogon = DateTime.Now;
+            Update(user.Id, user);
 
             message = string.Empty;
             return user;
