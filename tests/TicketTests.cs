@@ -11,8 +11,25 @@ public class TicketTests : ServerTest
     private static string Day(int days) => DateTime.Now.AddDays(days).ToString("yyyy-MM-dd");
     private static string Wide => "filterStartDate=" + Day(-60) + "&filterEndDate=" + Day(1);
 
-    private string NewContract() => server.Sql("INSERT INTO \"Contract\" (Name, Description, Code, EnterpriseId, CreatedBy, CreateDateTime) VALUES ('"
-        + Unique("N") + "', 'd', '" + Unique("C") + "', 1, 'admin', '" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "'); SELECT last_insert_rowid();");
+    private string NewContract(string enterprise = "1") => server.Sql("INSERT INTO \"Contract\" (Name, Description, Code, EnterpriseId, CreatedBy, CreateDateTime) VALUES ('"
+        + Unique("N") + "', 'd', '" + Unique("C") + "', " + enterprise + ", 'admin', '" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "'); SELECT last_insert_rowid();");
+
+    private string NewTicket(string contract, string user, string enterprise) => server.Sql("INSERT INTO Ticket (Code, UserId, ContractId, EnterpriseId) VALUES ('"
+        + Unique("T") + "', " + user + ", " + contract + ", " + enterprise + "); SELECT last_insert_rowid();");
+
+    /// <summary>The ticket's pages open as deleted data, and its edit and delete posts change nothing.</summary>
+    private void OutOfReach(Browser browser, string id, string contract)
+    {
+        string before = server.Sql("SELECT * FROM Ticket WHERE Id = " + id);
+        foreach (string action in new[] { "Details", "Edit", "Delete" })
+        {
+            browser.Get("/AppHome/" + action + "/" + id);
+            Assert.Equal("/AppHome/DeletedData", browser.Location);
+        }
+        browser.Post("/AppHome/Edit/" + id, Form(Unique("T"), contract, ("Id", id), ("TicketDescription", "tomado")));
+        browser.Post("/AppHome/Delete/" + id, ("Id", id));
+        Assert.Equal(before, server.Sql("SELECT * FROM Ticket WHERE Id = " + id));
+    }
 
     private static (string, string)[] Form(string code, string contractId, params (string Name, string Value)[] changes)
     {
@@ -90,7 +107,7 @@ public class TicketTests : ServerTest
     }
 
     [Fact]
-    public void UserWhoIsNotTicketAdminSeesOnlyTicketsOfTheirContracts()
+    public void UserWhoIsNotTicketAdminReachesOnlyTicketsOfTheirContracts()
     {
         var admin = SignedIn();
         string mine = NewContract(), other = NewContract(), t1 = Unique("T"), t2 = Unique("T");
@@ -102,6 +119,31 @@ public class TicketTests : ServerTest
         browser.SignIn(username, "senha123");
         string list = Tickets(browser, Wide);
         Assert.True(list.Contains(t1) && !list.Contains(t2), list);
+        OutOfReach(browser, server.Sql("SELECT Id FROM Ticket WHERE Code = '" + t2 + "'"), mine);
+        Assert.Contains("<li>Contrato:escolha um item.</li>", browser.Post("/AppHome/Create", Form(Unique("T"), other, ("UserId", userId))));
+        Assert.Contains("<li>Usuário:escolha um item.</li>", browser.Post("/AppHome/Create", Form(Unique("T"), mine)));
+        browser.Post("/AppHome/Create", Form(Unique("T"), mine, ("UserId", userId)));
+        Assert.Equal("/AppHome", browser.Location);
+    }
+
+    [Fact]
+    public void TicketsOfAnotherEnterpriseAndItsUsersAndContractsAreOutOfReach()
+    {
+        var admin = SignedIn();
+        string enterprise = server.Sql("INSERT INTO Enterprise (EIN, Name, Enabled) VALUES ('" + Unique("E") + "', 'Outra', 1); SELECT last_insert_rowid();");
+        string foreignContract = NewContract(enterprise), foreignUsername = Unique("u"), contract = NewContract(), code = Unique("T");
+        string foreignUser = NewUser(admin, foreignUsername, "senha123", int.Parse(enterprise));
+        OutOfReach(admin, NewTicket(foreignContract, foreignUser, enterprise), contract);
+        Assert.Contains("<li>Contrato:escolha um item.</li>", admin.Post("/AppHome/Create", Form(code, foreignContract)));
+        string foreignCode = server.Sql("SELECT Code FROM Contract WHERE Id = " + foreignContract);
+        admin.Post("/AppHome/Create", Form(code, contract));
+        string id = server.Sql("SELECT Id FROM Ticket WHERE Code = '" + code + "'");
+        foreach (string page in new[] { admin.Post("/AppHome/Create", Form("T 1", contract)), admin.Post("/AppHome/Edit/" + id, Form(code, contract, ("Id", id), ("Priority", "3"))) })
+        {
+            Assert.Contains(">admin</option>", page);
+            Assert.DoesNotContain(foreignCode, page);
+            Assert.DoesNotContain(foreignUsername, page);
+        }
     }
 
     [Fact]
@@ -135,18 +177,21 @@ public class TicketTests : ServerTest
     [Fact]
     public void ChangeOwnPasswordRefusesShortOrUnconfirmedAndSignsInWithTheNewOnly()
     {
-        string username = Unique("u"), userId = NewUser(SignedIn(), username, "antiga1");
+        string username = Unique("u"), userId = NewUser(SignedIn(), username, "antiga1"), other = Unique("u"), otherId = NewUser(SignedIn(), other, "outra1");
         var browser = new Browser(server);
         browser.SignIn(username, "antiga1");
         string page = browser.Get("/SystemToolsChangePassword");
         Assert.Contains("name=\"Id\" type=\"hidden\" value=\"" + userId + "\"", page);
         HasFields(page, new[] { ("Password", ""), ("PasswordConfirmation", "") });
-        string Change(string password, string confirmation) =>
-            browser.Post("/SystemToolsChangePassword", ("Id", userId), ("Password", password), ("PasswordConfirmation", confirmation));
+        string Change(string password, string confirmation, string id = null) =>
+            browser.Post("/SystemToolsChangePassword", ("Id", id ?? userId), ("Password", password), ("PasswordConfirmation", confirmation));
         Assert.Contains("<li>Senha:no mínimo 4 caracteres.</li>", Change("abc", "abc"));
         Assert.Contains("<li>Senha:a senha e a confirmação não conferem.</li>", Change("nova1234", "nova9999"));
-        Change("nova1234", "nova1234");
+        Change("nova1234", "nova1234", otherId);
         Assert.StartsWith("/AppHome", browser.Location);
+        var otherBrowser = new Browser(server);
+        otherBrowser.SignIn(other, "outra1");
+        Assert.StartsWith("/AppHome", otherBrowser.Location);
         browser.Get("/AppHome/Logout");
         browser.SignIn(username, "antiga1");
         Assert.Equal("/Home/Index", browser.Location);

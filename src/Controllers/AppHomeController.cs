@@ -171,8 +171,9 @@ namespace MzServiceTicker.Controllers
                 filterEndDateValue = filterEndDateValue.AddDays(1);
                 dwf.AddFilterItem(DataWhereFilter.DataWhereFilterItemType.And, "TicketOpenDateTime", DataWhereFilter.DataWhereFilterOperator.LessEqualThan, filterEndDateValue);
             }
-            if (!string.IsNullOrEmpty(filterPriority))
-                dwf.AddFilterItem(DataWhereFilter.DataWhereFilterItemType.And, "Priority", DataWhereFilter.DataWhereFilterOperator.Equals, Convert.ToInt32(filterPriority));
+            int filterPriorityValue;
+            if (int.TryParse(filterPriority, out filterPriorityValue))
+                dwf.AddFilterItem(DataWhereFilter.DataWhereFilterItemType.And, "Priority", DataWhereFilter.DataWhereFilterOperator.Equals, filterPriorityValue);
             if (!string.IsNullOrEmpty(filterCustomerBranch))
                 dwf.AddFilterItem(DataWhereFilter.DataWhereFilterItemType.And, "CustomerBranch", DataWhereFilter.DataWhereFilterOperator.Equals, filterCustomerBranch);
 
@@ -290,9 +291,12 @@ namespace MzServiceTicker.Controllers
         {
             int callerUserId = SessionControl.GetUserId();
 
+            DataWhereFilter dwf = new DataWhereFilter();
+            dwf.AddFilterItem(DataWhereFilter.DataWhereFilterItemType.And, "EnterpriseId", DataWhereFilter.DataWhereFilterOperator.Equals, SessionControl.GetEnterpriseId());
+
             List<UserContract> userContractList = userContractManager.List(null, null, null, -1, -1);
-            List<User> users = userManager.List(null, null, null, -1, -1).OrderBy(record => record.Username).ToList();
-            List<Contract> contracts = contractManager.List(null, null, null, -1, -1).OrderBy(record => record.Code).ToList();
+            List<User> users = userManager.List(dwf, null, null, -1, -1).OrderBy(record => record.Username).ToList();
+            List<Contract> contracts = contractManager.List(dwf, null, null, -1, -1).OrderBy(record => record.Code).ToList();
 
             # region Fill SelectListItem : Contracts
 
@@ -352,13 +356,13 @@ namespace MzServiceTicker.Controllers
             # endregion
             # region ValidarCampos
 
-            if (vm.UserId == null)
+            if (vm.UserId == null || !usrList.Any(record => record.Value == vm.UserId.ToString()))
             {
                 ModelState.AddModelError("", MessageGetter.GetMessage("Object.Ticket.UserId") + ":" + MessageGetter.GetMessage("Object.NeedChoice"));
                 return View(vm);
             }
 
-            if (vm.ContractId == null)
+            if (vm.ContractId == null || !list.Any(record => record.Value == vm.ContractId.ToString()))
             {
                 ModelState.AddModelError("", MessageGetter.GetMessage("Object.Ticket.ContractId") + ":" + MessageGetter.GetMessage("Object.NeedChoice"));
                 return View(vm);
@@ -448,6 +452,19 @@ namespace MzServiceTicker.Controllers
         }
 
         /// <summary>
+        /// Indica se o ticket é da empresa da sessão e, para quem não é administrador de tickets, de um contrato do usuário.
+        /// </summary>
+        private bool IsTicketAllowed(Ticket ticket)
+        {
+            Contract c = contractManager.GetById(ticket.ContractId);
+            if (c.EnterpriseId != SessionControl.GetEnterpriseId())
+                return false;
+
+            return SessionControl.IsTicketAdminSession()
+                || userContractManager.List(null, null, null, -1, -1).Any(record => record.UserId == SessionControl.GetUserId() && record.ContractId == ticket.ContractId);
+        }
+
+        /// <summary>
         /// Renderiza uma página com os detalhes da entidade em questão.
         /// </summary>
         /// <param name="id">ID do registro.</param>
@@ -455,7 +472,7 @@ namespace MzServiceTicker.Controllers
         {
             Ticket ticket = ticketManager.GetById(id);
 
-            if (ticket == null)
+            if (ticket == null || !IsTicketAllowed(ticket))
                 return RedirectToAction("DeletedData", "AppHome");
 
             TicketViewModel view = new TicketViewModel();
@@ -497,7 +514,7 @@ namespace MzServiceTicker.Controllers
             #region Verifica parâmetros de entrada e de segurança.
             Ticket ticket = ticketManager.GetById(id);
 
-            if (ticket == null)
+            if (ticket == null || !IsTicketAllowed(ticket))
                 return RedirectToAction("DeletedData", "AppHome");
             #endregion
 
@@ -590,15 +607,18 @@ namespace MzServiceTicker.Controllers
             #region Verifica parâmetros de entrada e de segurança.
             Ticket ticket = ticketManager.GetById(vm.Id);
 
-            if (ticket == null)
+            if (ticket == null || !IsTicketAllowed(ticket))
                 return RedirectToAction("DeletedData", "AppHome");
             #endregion
 
             int callerUserId = SessionControl.GetUserId();
 
+            DataWhereFilter dwf = new DataWhereFilter();
+            dwf.AddFilterItem(DataWhereFilter.DataWhereFilterItemType.And, "EnterpriseId", DataWhereFilter.DataWhereFilterOperator.Equals, SessionControl.GetEnterpriseId());
+
             List<UserContract> userContractList = userContractManager.List(null, null, null, -1, -1);
-            List<User> users = userManager.List(null, null, null, -1, -1).OrderBy(record => record.Username).ToList();
-            List<Contract> contracts = contractManager.List(null, null, null, -1, -1).OrderBy(record => record.Code).ToList();
+            List<User> users = userManager.List(dwf, null, null, -1, -1).OrderBy(record => record.Username).ToList();
+            List<Contract> contracts = contractManager.List(dwf, null, null, -1, -1).OrderBy(record => record.Code).ToList();
 
             #region Fill SelectListItem : Contracts
 
@@ -646,13 +666,13 @@ namespace MzServiceTicker.Controllers
             
             # region ValidarCampos
 
-            if (vm.UserId == null)
+            if (vm.UserId == null || !usrList.Any(record => record.Value == vm.UserId.ToString()))
             {
                 ModelState.AddModelError("", MessageGetter.GetMessage("Object.Ticket.UserId") + ":" + MessageGetter.GetMessage("Object.NeedChoice"));
                 return View(vm);
             }
 
-            if (vm.ContractId == null)
+            if (vm.ContractId == null || !list.Any(record => record.Value == vm.ContractId.ToString()))
             {
                 ModelState.AddModelError("", MessageGetter.GetMessage("Object.Ticket.ContractId") + ":" + MessageGetter.GetMessage("Object.NeedChoice"));
                 return View(vm);
@@ -728,7 +748,7 @@ namespace MzServiceTicker.Controllers
             #region Verifica parâmetros de entrada e de segurança.
             Ticket ticket = ticketManager.GetById(id);
 
-            if (ticket == null)
+            if (ticket == null || !IsTicketAllowed(ticket))
                 return RedirectToAction("DeletedData", "AppHome");
             #endregion
 
@@ -774,7 +794,7 @@ namespace MzServiceTicker.Controllers
             #region Verifica parâmetros de entrada e de segurança.
             Ticket ticket = ticketManager.GetById(vm.Id);
 
-            if (ticket == null)
+            if (ticket == null || !IsTicketAllowed(ticket))
                 return RedirectToAction("DeletedData", "AppHome");
             #endregion
 
@@ -895,7 +915,7 @@ namespace MzServiceTicker.Controllers
             #endregion
 
             UserManager manager = new UserManager();
-            User user = manager.GetById(vm.Id);
+            User user = manager.GetById(SessionControl.GetUserId());
 
             if (user == null)
                 return RedirectToAction("DeletedData", "AppHome");
