@@ -61,16 +61,17 @@ public class AdminEnterpriseUserTests : ServerTest
     }
 
     [Fact]
-    public void EditingAnEnterpriseSavesNameDescriptionAndEnabled()
+    public void EditingAnEnterpriseSavesEinNameDescriptionAndEnabled()
     {
         var browser = SignedIn();
         string name = Unique("E"), renamed = Unique("R");
         int id = NewEnterprise(browser, name);
-        Form(browser.Get($"{Ent}/Edit/{id}"), ("Id", id), ("EIN", name + "-EIN"));
-        string page = browser.Post(Ent + "/Edit", ("Id", id.ToString()), ("EIN", name + "-EIN"), ("Name", renamed), ("Description", "nova"), ("Enabled", "false"));
+        Assert.Contains($"name=\"EIN\" type=\"text\" value=\"{name}-EIN\"", Form(browser.Get($"{Ent}/Edit/{id}"), ("Id", id)));
+        string page = browser.Post(Ent + "/Edit", ("Id", id.ToString()), ("EIN", renamed + "-EIN"), ("Name", renamed), ("Description", "nova"), ("Enabled", "false"));
         Assert.Equal(Ent, browser.Location);
         Assert.Contains("Alterado por admin", page.Split($"<td>{renamed}</td>")[1].Split("</tr>")[0]);
-        Assert.Equal($"{renamed}|nova|0", server.Sql($"SELECT Name, Description, Enabled FROM Enterprise WHERE Id={id}"));
+        Assert.Contains("<span id=\"header-enterprise\">MzServiceTicker</span>", browser.Get("/AppHome"));
+        Assert.Equal($"{renamed}-EIN|{renamed}|nova|0", server.Sql($"SELECT EIN, Name, Description, Enabled FROM Enterprise WHERE Id={id}"));
     }
 
     [Fact]

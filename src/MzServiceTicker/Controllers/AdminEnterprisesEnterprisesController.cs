@@ -114,6 +114,7 @@ namespace MzServiceTicker.Controllers
                 return RedirectToAction("DeletedData", "AppHome");
             }
             // tratamento do objeto
+            enterprise.EIN = vm.EIN;
             enterprise.Name = vm.Name;
             enterprise.Description = vm.Description;
             enterprise.Enabled = vm.Enabled;
@@ -122,7 +123,10 @@ namespace MzServiceTicker.Controllers
 
             ApplicationLog.AuditLog("Empresa " + enterprise.Name + " alterados no sistema", 0);
 
-            SessionControl.LoadSessionEnterpriseData(enterprise);
+            if (enterprise.Id == SessionControl.GetEnterpriseId())
+            {
+                SessionControl.LoadSessionEnterpriseData(enterprise);
+            }
 
             return RedirectToAction("Index");
         }
