@@ -43,8 +43,6 @@ http {
 }
 EOF
 
-# The About page and the resources are read relative to the web root: serve from there
-cd "$webroot"
 TMPDIR=$run/tmp fastcgi-mono-server4 /applications=/:"$webroot" /socket=tcp:127.0.0.1:$fcgi_port > "$run/fastcgi.log" 2>&1 &
 fcgi_pid=$!
 trap 'kill $fcgi_pid 2>/dev/null || true' EXIT INT TERM

@@ -52,7 +52,7 @@ namespace MzServiceTicker.Controllers
 
         public ActionResult About()
         {
-            string aboutFilePath = "./" +
+            string aboutFilePath = APPLICATION_CONTEXT.GetApplicationPath() + "/" +
                 APPLICATION_CONTEXT.GetApplicationName() 
                 + ".resources/"
                 + APPLICATION_CONTEXT.GetCurrentLanguageCode() 
