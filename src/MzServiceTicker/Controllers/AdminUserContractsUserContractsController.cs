@@ -243,6 +243,12 @@ namespace MzServiceTicker.Controllers
         public ActionResult Delete(int id)
         {
             UserContract userContract = this.userContractManager.GetById(id);
+
+            if (userContract == null)
+            {
+                return RedirectToAction("DeletedData", "AppHome");
+            }
+
             var userContractViewModel = new UserContractViewModel();
             Contract contract = this.contractManager.GetById(userContract.ContractId);
             User user = this.userManager.GetById(userContract.UserId);
