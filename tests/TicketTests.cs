@@ -177,7 +177,8 @@ public class TicketTests : ServerTest
     [Fact]
     public void ChangeOwnPasswordRefusesShortOrUnconfirmedAndSignsInWithTheNewOnly()
     {
-        string username = Unique("u"), userId = NewUser(SignedIn(), username, "antiga1"), other = Unique("u"), otherId = NewUser(SignedIn(), other, "outra1");
+        var admin = SignedIn();
+        string username = Unique("u"), userId = NewUser(admin, username, "antiga1"), other = Unique("u"), otherId = NewUser(admin, other, "outra1");
         var browser = new Browser(server);
         browser.SignIn(username, "antiga1");
         string page = browser.Get("/SystemToolsChangePassword");
