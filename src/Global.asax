@@ -1,1 +1,1 @@
-<%@ Application Codebehind="MzServiceTicker.Web/Global.asax.cs" Inherits="MzServiceTicker.MvcApplication" Language="C#" %>
+<%@ Application Codebehind="Global.asax.cs" Inherits="MzServiceTicker.MvcApplication" Language="C#" %>
