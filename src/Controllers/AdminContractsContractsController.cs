@@ -236,7 +236,7 @@ namespace MzServiceTicker.Controllers
 
 			// Verify if the Code already exists
 			List<Contract> list = contractManager.List(null, null, null);
-            if (list.Any(record1 => record1.Code == vm.Code && record1.Id != vm.Id))
+            if (list.Any(contract => contract.Code == vm.Code && contract.Id != vm.Id))
             {
                 ModelState.AddModelError("", MzCommon.MessageHandler.MessageGetter.GetErrorMessage("ContractCodeInUse"));
                 return View(vm);

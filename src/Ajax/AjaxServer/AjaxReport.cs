@@ -80,74 +80,74 @@ namespace MzServiceTicker.Ajax.AjaxServer
             headerItem.value = report.Title;
             ajaxMessageItemList.Add(headerItem);
 
-            AjaxMessageItem trItem1;
-            AjaxMessageItem trItem2;
+            AjaxMessageItem headRowItem;
+            AjaxMessageItem headCellItem;
 
             foreach (ReportRow row in report.THead)
             {
-                trItem1 = new AjaxMessageItem();
-                trItem1.name = "thead;tr";
-                trItem1.value = string.Empty;
-                ajaxMessageItemList.Add(trItem1);
+                headRowItem = new AjaxMessageItem();
+                headRowItem.name = "thead;tr";
+                headRowItem.value = string.Empty;
+                ajaxMessageItemList.Add(headRowItem);
                 foreach (ReportCell cell in row.Cells)
                 {
-                    trItem2 = new AjaxMessageItem();
-                    trItem2.name = "thead;th";
-                    trItem2.value = cell.CellType + ";" + cell.CellValue.ToString();
-                    ajaxMessageItemList.Add(trItem2);
+                    headCellItem = new AjaxMessageItem();
+                    headCellItem.name = "thead;th";
+                    headCellItem.value = cell.CellType + ";" + cell.CellValue.ToString();
+                    ajaxMessageItemList.Add(headCellItem);
                 }
             }
 
-            AjaxMessageItem trItem3;
-            AjaxMessageItem trItem4;
+            AjaxMessageItem bodyRowItem;
+            AjaxMessageItem bodyCellItem;
 
             foreach (ReportRow row in report.TBody)
             {
-                trItem3 = new AjaxMessageItem();
-                trItem3.name = "tbody;tr";
-                trItem3.value = string.Empty;
-                ajaxMessageItemList.Add(trItem3);
+                bodyRowItem = new AjaxMessageItem();
+                bodyRowItem.name = "tbody;tr";
+                bodyRowItem.value = string.Empty;
+                ajaxMessageItemList.Add(bodyRowItem);
                 foreach (ReportCell cell in row.Cells)
                 {
-                    trItem4 = new AjaxMessageItem();
-                    trItem4.name = "tbody;td";
+                    bodyCellItem = new AjaxMessageItem();
+                    bodyCellItem.name = "tbody;td";
                     if (cell.CellValue != null)
                     {
-                        trItem4.value = cell.CellType + ";" + cell.CellValue.ToString();
+                        bodyCellItem.value = cell.CellType + ";" + cell.CellValue.ToString();
                     }
                     else
                     {
-                        trItem4.value = cell.CellType + "; - ";
+                        bodyCellItem.value = cell.CellType + "; - ";
                     }
                         
                     
-                    ajaxMessageItemList.Add(trItem4);
+                    ajaxMessageItemList.Add(bodyCellItem);
                 }
             }
 
-            AjaxMessageItem trItem5;
-            AjaxMessageItem trItem6;
+            AjaxMessageItem footRowItem;
+            AjaxMessageItem footCellItem;
 
             foreach (ReportRow row in report.TFoot)
             {
-                trItem5 = new AjaxMessageItem();
-                trItem5.name = "tfoot;tr";
-                trItem5.value = string.Empty;
-                ajaxMessageItemList.Add(trItem5);
+                footRowItem = new AjaxMessageItem();
+                footRowItem.name = "tfoot;tr";
+                footRowItem.value = string.Empty;
+                ajaxMessageItemList.Add(footRowItem);
                 foreach (ReportCell cell in row.Cells)
                 {
-                    trItem6 = new AjaxMessageItem();
-                    trItem6.name = "tfoot;td";
+                    footCellItem = new AjaxMessageItem();
+                    footCellItem.name = "tfoot;td";
                     if (cell.CellValue != null)
                     {
-                        trItem6.value = cell.CellType + ";" + cell.CellValue.ToString();
+                        footCellItem.value = cell.CellType + ";" + cell.CellValue.ToString();
                     }
                     else
                     {
-                        trItem6.value = cell.CellType + "; - ";
+                        footCellItem.value = cell.CellType + "; - ";
                     }
                     
-                    ajaxMessageItemList.Add(trItem6);
+                    ajaxMessageItemList.Add(footCellItem);
                 }
             }
 
