@@ -22,8 +22,7 @@ namespace MzServiceTicker.Controllers
         public ActionResult Index()
         {
             // Listar todos data
-            List<Enterprise> enterpriseList = new List<Enterprise>();
-            enterpriseList = enterpriseManager.List();
+            List<Enterprise> enterpriseList = enterpriseManager.List();
 
             // Creating the view model
             List<EnterpriseViewModel> viewModelList = new List<EnterpriseViewModel>();

@@ -60,8 +60,6 @@ namespace MzServiceTicker.Controllers
             enterpriseUserSelectorViewModel.idSelectedUser = idSelectedUser;
             enterpriseUserSelectorViewModel.Users = usersList;
 
-            enterpriseUserSelectorViewModel.idSelectedUser = idSelectedUser;
-
             return View(enterpriseUserSelectorViewModel);
         }
 

@@ -9,8 +9,7 @@ namespace MzServiceTicker.Ajax.AjaxServer
             string errors = string.Empty;
             bool isSucces = true;
 
-            Dictionary<string, string> parameterList = new Dictionary<string, string>();
-            parameterList = AjaxCommon.GetParamsFromMessage(ajaxMessage);
+            Dictionary<string, string> parameterList = AjaxCommon.GetParamsFromMessage(ajaxMessage);
 
             AjaxMessage ajaxAnswer = new AjaxMessage();
             AjaxMessageItem responseMessage;

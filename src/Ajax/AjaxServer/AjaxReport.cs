@@ -11,8 +11,7 @@ namespace MzServiceTicker.Ajax.AjaxServer
             ReportTable report = new ReportTable();
             string errors = string.Empty;
 
-            Dictionary<string, string> parameterList = new Dictionary<string, string>();
-            parameterList = AjaxCommon.GetParamsFromMessage(ajaxMessage);
+            Dictionary<string, string> parameterList = AjaxCommon.GetParamsFromMessage(ajaxMessage);
 
             AjaxMessage ajaxAnswer = new AjaxMessage();
 

@@ -26,13 +26,6 @@ namespace MzServiceTicker.Infrastructure.ApplicationScreens
 
         public static Screen LoadScreenFromResourceFile(string key, bool isTicketAdmin, bool isTicketWorker)
         {
-            string resouceFilePath =
-                Directory.GetCurrentDirectory() + @"\"
-                + ApplicationContextHelper.GetApplicationName() + ".resources" + @"\";
-
-            string resourceFileAndPath = resouceFilePath
-                                         + ApplicationContextHelper.GetCurrentLanguageCode() + "." + SCREEN_RESOURCE_FILE_EXTENSION;
-
             Screen screen = new Screen(key, isTicketAdmin, isTicketWorker);
 
             return screen;
